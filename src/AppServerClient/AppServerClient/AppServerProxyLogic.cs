@@ -1,0 +1,581 @@
+using System.Runtime.InteropServices;
+using System;
+using Midas;
+
+using System.ServiceModel;
+using KactusDiscovery;
+using AppServerClient.ServiceReference;
+
+namespace AppServerClient
+{
+
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [Guid("7D8281BE-8A0F-4221-838C-0AEF00DBA7A1")]
+    [ProgId("KGnDtdtlBD.KGnDtdtl")]
+    public class AppServerProxy : IAppServerProxy, IAppServer, IDisposable
+    {
+        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+
+        public AppServerProxy()
+        {             
+        }
+        #region Atributos para el ServidorDatosMT
+
+        private void InicializaServer()
+        {
+            Set_Appserver(g_valueA, g_valueB);
+
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+                throw new COMException(g_Txterror);
+        }
+
+        private string g_valueA;
+        private string g_valueB;
+
+        IAppServerWcf com;
+
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            g_valueA = valueA;
+            g_valueB = valueB;
+
+            ServiceWrapper<IAppServerWcf> sw = new ServiceWrapper<IAppServerWcf>(valueA, valueB);
+            com = sw.Channel;
+        }
+        #endregion
+        #region Métodos para el ServidorDatosMT
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            object resultado;
+            try
+            {
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado == null)
+                {
+                    return System.DBNull.Value;
+                }
+                else
+                {
+                    return resultado;
+                }
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado == null)
+                {
+                    return System.DBNull.Value;
+                }
+                else
+                {
+                    return resultado;
+                }
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado == null)
+                {
+                    return System.DBNull.Value;
+                }
+                else
+                {
+                    return resultado;
+                }
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options,
+                                string CommandText, ref object Params, ref object OwnerData)
+        {
+            object apl;
+            if (CommandText == null) { CommandText = ""; }
+            if (Params is System.DBNull) { Params = ""; }
+
+            object[] arrayParams;
+            if (Params is object[] && !(Params is System.DBNull))
+            {
+                arrayParams = (object[])Params;
+            }
+            else
+            {
+                arrayParams = new object[1] { Params };
+            }
+            try
+            {
+                apl = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
+                Params = "";
+                return apl;
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                apl = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
+                Params = "";
+                return apl;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                apl = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
+                Params = "";
+                return apl;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] arrayData;
+            if (!(Data is System.DBNull))
+            {
+                arrayData = (object[])Data;
+            }
+            else
+            {
+                arrayData = new object[1] { "" };
+            }
+            try
+            {
+                return com.AS_DataRequest(ProviderName, arrayData);
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_DataRequest(ProviderName, arrayData);
+            }
+            catch (TimeoutException ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + Message);
+                throw comException;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return com.AS_GetProviderNames();
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetProviderNames();
+            }
+            catch (TimeoutException ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + Message);
+                throw comException;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (TimeoutException ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + Message);
+                throw comException;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + Message);
+                throw comException;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (TimeoutException ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + Message);
+                throw comException;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+
+        #endregion
+        #region ProgramLogin - ServidorDatosMT
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                g_data_in = p_data_in;
+                object[] o = (object[])p_data_in;
+                object[] result;
+                int retorno = com.ProgramLogin(o, out result, out p_txtError);
+                p_data_out = result;
+                return retorno;
+
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                p_data_out = (object)0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (TimeoutException ex)
+            {
+                p_data_out = (object)0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+        }
+        #endregion Login
+
+        #region Generic - ServidorDatosMT
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] o;
+            if (pDataIN is DBNull)
+            {
+                o = new object[1] { "" };
+            }
+            else
+            {
+                o = (object[])pDataIN;
+            }
+            try
+            {
+                object[] result;
+                int retorno = com.Generic(o, out result);
+                pDataOUT = result;
+                return retorno;
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + ex.Message);
+                throw comException;
+            }
+        }
+        #endregion
+
+        #region BuscarFechaServidor - ServidorDatosMT
+        public System.DateTime BuscarFechaServidor()
+        {
+            try
+            {
+               return com.BuscarFechaServidor();
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + "  " + ex.Message);
+                throw comException;
+            }
+        }
+        #endregion BuscarFechaServidor
+        #region ActualizarSalidas - ServidorDatosMT
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                com.ActualizarSalidas(pStCodProg);
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + "  " + ex.Message);
+                throw comException;
+            }
+        }
+        #endregion ActualizarSalidas
+        #region BuscarPathProgramaArreglo - ServidorDatosMT
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] o = (object[])pArrPrograma;
+                object[] result;
+                com.BuscarPathProgramaArreglo(o, pStParams, pStTipUsua, pStCodUsua, out result);
+                pDataOUT = result;
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + "  " + ex.Message);
+                throw comException;
+            }
+        }
+        #endregion BuscarPathProgramaArreglo
+        #region GenerarRMT - ServidorDatosMT
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] o = (object[])pDataIN;
+                int retorno = com.GenerarRMT(o);
+                return retorno;
+
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + "  " + ex.Message);
+                throw comException;
+            }
+        }
+        #endregion GenerarRMT
+        #region AsignaEmpresa - ServidorDatosMT
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                object[] o = (object[])pDataIN;
+                com.AsignaEmpresa(o);
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + "  " + ex.Message);
+                throw comException;
+            }
+        }
+        #endregion AsignaEmpresa
+        #region EjecutarSQL - ServidorDatosMT
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            try
+            {
+                object[] o = (object[])pDataIN;
+                object[] result;
+                int retorno = com.EjecutarSQL(o, out result, out pStError);
+                pDataOUT = result;
+                return retorno;
+
+            }
+            catch (FaultException ex)
+            {
+                COMException comException = new COMException(ex.Message);
+                throw comException;
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                object[] o1 = (object[])pDataIN;
+                object[] result1;
+                int retorno1 = com.EjecutarSQL(o1, out result1, out pStError);
+                pDataOUT = result1;
+                return retorno1;
+            }
+            catch (TimeoutException)
+            {                
+                InicializaServer();
+                object[] o1 = (object[])pDataIN;
+                object[] result1;
+                int retorno1 = com.EjecutarSQL(o1, out result1, out pStError);
+                pDataOUT = result1;
+                return retorno1;
+            }
+            catch (Exception ex)
+            {
+                COMException comException = new COMException(ex.GetType().FullName + "  " + ex.Message);
+                throw comException;
+            }
+        }
+        #endregion EjecutarSQL
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
+        #region IDisposable Members
+        public void Dispose()
+        {
+            if (com != null)
+            {
+                IClientChannel channel = (IClientChannel)com;
+                if (channel.State == CommunicationState.Faulted)
+                {
+                    channel.Abort();
+                }
+                else
+                {
+                    channel.Close();
+                }
+            }
+        }
+        #endregion
+    }
+}
