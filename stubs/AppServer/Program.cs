@@ -18,6 +18,7 @@ namespace AppServer
         static readonly Dictionary<string, List<object>> g_rows = new Dictionary<string, List<object>>();
         static readonly Dictionary<string, object> g_params = new Dictionary<string, object>();
 
+        #region Servidor
         public static void Main(string[] args)
         {
             Abrir(int.Parse(args[0]));
@@ -45,6 +46,9 @@ namespace AppServer
             object[] items = value as object[];
             return items == null ? Convert.ToString(value) : "[" + string.Join(", ", items.Select(Texto)) + "]";
         }
+
+        #endregion
+        #region Métodos para el ServidorDatosMT
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -117,6 +121,9 @@ namespace AppServer
             }
         }
 
+        #endregion
+        #region ProgramLogin y demás - ServidorDatosMT
+
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Log("ProgramLogin", (object)pDataIN);
@@ -179,5 +186,6 @@ namespace AppServer
             pDataOUT = pDataIN;
             return 0;
         }
+        #endregion
     }
 }
