@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using AppServerClient;
 using AppServer;
 using Xunit;
 
@@ -56,7 +55,7 @@ namespace AppServerClient.Tests
         }
 
         [Fact]
-        public void ProgramLogin_connects_and_hands_back_the_login_data()
+        public void ProgramLogin_hands_back_the_login_data_and_refuses_an_empty_user()
         {
             AppServerProxy proxy = new AppServerProxy();
             proxy.Set_Appserver("127.0.0.1:" + g_port, "KGnDtdtlWCF");
@@ -64,18 +63,10 @@ namespace AppServerClient.Tests
             string error;
             Assert.Equal(0, proxy.ProgramLogin(new object[] { "usuario", "clave" }, out data, out error));
             Assert.Equal(new object[] { "usuario", "clave" }, data);
-        }
-
-        [Fact]
-        public void ProgramLogin_with_an_empty_user_is_refused_with_the_server_text()
-        {
-            AppServerProxy proxy = new AppServerProxy();
-            proxy.Set_Appserver("127.0.0.1:" + g_port, "KGnDtdtlWCF");
-            object data;
-            string error;
             Assert.Equal(1, proxy.ProgramLogin(new object[] { "", "clave" }, out data, out error));
             Assert.Equal("El usuario es obligatorio", error);
         }
+
         [Fact]
         public void AS_GetProviderNames_lists_the_providers_that_hold_rows()
         {
