@@ -24,14 +24,14 @@ namespace AppServerClient
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
 
         IAppServerWcf com;
 
@@ -39,12 +39,12 @@ namespace AppServerClient
         private object g_data_out;
         private string g_Txterror;
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_servicio = servicio;
 
-            ServiceWrapper<IAppServerWcf> sw = new ServiceWrapper<IAppServerWcf>(valueA, valueB);
+            ServiceWrapper<IAppServerWcf> sw = new ServiceWrapper<IAppServerWcf>(servidor, servicio);
             com = sw.Channel;
         }
         #endregion

@@ -6,7 +6,7 @@ namespace AppServerClient
     [Guid("572CDAF0-0EF3-4DF5-B45F-DF16868C6BC2")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

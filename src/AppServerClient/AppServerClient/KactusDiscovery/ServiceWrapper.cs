@@ -6,11 +6,11 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: servidor (host:puerto); valueB: nombre del servicio
-        public ServiceWrapper(string valueA, string valueB)
+        // servidor: host:puerto; servicio: nombre del servicio
+        public ServiceWrapper(string servidor, string servicio)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + servidor + "/" + servicio));
             KnownTypesSerializerBehavior.Aplicar(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
