@@ -33,7 +33,7 @@ namespace AppServerClient
         private string g_servidor;
         private string g_servicio;
 
-        IAppServerWcf com;
+        IAppServerWcf g_canal;
 
         private object g_data_in;
         private object g_data_out;
@@ -45,7 +45,7 @@ namespace AppServerClient
             g_servicio = servicio;
 
             ServiceWrapper<IAppServerWcf> sw = new ServiceWrapper<IAppServerWcf>(servidor, servicio);
-            com = sw.Channel;
+            g_canal = sw.Channel;
         }
         #endregion
         #region Métodos para el ServidorDatosMT
@@ -55,7 +55,7 @@ namespace AppServerClient
             object resultado;
             try
             {
-                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = g_canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultado == null)
                 {
                     return System.DBNull.Value;
@@ -73,7 +73,7 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = g_canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultado == null)
                 {
                     return System.DBNull.Value;
@@ -86,7 +86,7 @@ namespace AppServerClient
             catch (TimeoutException)
             {
                 InicializaServer();
-                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = g_canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultado == null)
                 {
                     return System.DBNull.Value;
@@ -120,7 +120,7 @@ namespace AppServerClient
             }
             try
             {
-                apl = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
+                apl = g_canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
                 Params = "";
                 return apl;
             }
@@ -132,14 +132,14 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                apl = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
+                apl = g_canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
                 Params = "";
                 return apl;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                apl = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
+                apl = g_canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayParams, ref OwnerData);
                 Params = "";
                 return apl;
             }
@@ -162,7 +162,7 @@ namespace AppServerClient
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, arrayData);
+                return g_canal.AS_DataRequest(ProviderName, arrayData);
             }
             catch (FaultException ex)
             {
@@ -172,7 +172,7 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, arrayData);
+                return g_canal.AS_DataRequest(ProviderName, arrayData);
             }
             catch (TimeoutException ex)
             {
@@ -189,7 +189,7 @@ namespace AppServerClient
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return g_canal.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -199,7 +199,7 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return g_canal.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -216,7 +216,7 @@ namespace AppServerClient
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return g_canal.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -226,7 +226,7 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return g_canal.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -243,7 +243,7 @@ namespace AppServerClient
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return g_canal.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -253,7 +253,7 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return g_canal.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -270,7 +270,7 @@ namespace AppServerClient
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                g_canal.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -303,7 +303,7 @@ namespace AppServerClient
                 g_data_in = p_data_in;
                 object[] o = (object[])p_data_in;
                 object[] result;
-                int retorno = com.ProgramLogin(o, out result, out p_txtError);
+                int retorno = g_canal.ProgramLogin(o, out result, out p_txtError);
                 p_data_out = result;
                 return retorno;
 
@@ -348,7 +348,7 @@ namespace AppServerClient
             try
             {
                 object[] result;
-                int retorno = com.Generic(o, out result);
+                int retorno = g_canal.Generic(o, out result);
                 pDataOUT = result;
                 return retorno;
             }
@@ -378,7 +378,7 @@ namespace AppServerClient
         {
             try
             {
-               return com.BuscarFechaServidor();
+               return g_canal.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -405,7 +405,7 @@ namespace AppServerClient
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                g_canal.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -434,7 +434,7 @@ namespace AppServerClient
             {
                 object[] o = (object[])pArrPrograma;
                 object[] result;
-                com.BuscarPathProgramaArreglo(o, pStParams, pStTipUsua, pStCodUsua, out result);
+                g_canal.BuscarPathProgramaArreglo(o, pStParams, pStTipUsua, pStCodUsua, out result);
                 pDataOUT = result;
             }
             catch (FaultException ex)
@@ -463,7 +463,7 @@ namespace AppServerClient
             try
             {
                 object[] o = (object[])pDataIN;
-                int retorno = com.GenerarRMT(o);
+                int retorno = g_canal.GenerarRMT(o);
                 return retorno;
 
             }
@@ -493,7 +493,7 @@ namespace AppServerClient
             try
             {
                 object[] o = (object[])pDataIN;
-                com.AsignaEmpresa(o);
+                g_canal.AsignaEmpresa(o);
             }
             catch (FaultException ex)
             {
@@ -522,7 +522,7 @@ namespace AppServerClient
             {
                 object[] o = (object[])pDataIN;
                 object[] result;
-                int retorno = com.EjecutarSQL(o, out result, out pStError);
+                int retorno = g_canal.EjecutarSQL(o, out result, out pStError);
                 pDataOUT = result;
                 return retorno;
 
@@ -537,7 +537,7 @@ namespace AppServerClient
                 InicializaServer();
                 object[] o1 = (object[])pDataIN;
                 object[] result1;
-                int retorno1 = com.EjecutarSQL(o1, out result1, out pStError);
+                int retorno1 = g_canal.EjecutarSQL(o1, out result1, out pStError);
                 pDataOUT = result1;
                 return retorno1;
             }
@@ -546,7 +546,7 @@ namespace AppServerClient
                 InicializaServer();
                 object[] o1 = (object[])pDataIN;
                 object[] result1;
-                int retorno1 = com.EjecutarSQL(o1, out result1, out pStError);
+                int retorno1 = g_canal.EjecutarSQL(o1, out result1, out pStError);
                 pDataOUT = result1;
                 return retorno1;
             }
@@ -563,9 +563,9 @@ namespace AppServerClient
         #region IDisposable Members
         public void Dispose()
         {
-            if (com != null)
+            if (g_canal != null)
             {
-                IClientChannel channel = (IClientChannel)com;
+                IClientChannel channel = (IClientChannel)g_canal;
                 if (channel.State == CommunicationState.Faulted)
                 {
                     channel.Abort();
