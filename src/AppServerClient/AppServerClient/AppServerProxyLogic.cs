@@ -15,7 +15,7 @@ namespace AppServerClient
     [ProgId("KGnDtdtlBD.KGnDtdtl")]
     public class AppServerProxy : IAppServerProxy, IAppServer, IDisposable
     {
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string g_mensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public AppServerProxy()
         {             
@@ -176,7 +176,7 @@ namespace AppServerClient
             }
             catch (TimeoutException ex)
             {
-                COMException comException = new COMException(ex.GetType().FullName + Message);
+                COMException comException = new COMException(ex.GetType().FullName + g_mensajeInactividad);
                 throw comException;
             }
             catch (Exception ex)
@@ -203,7 +203,7 @@ namespace AppServerClient
             }
             catch (TimeoutException ex)
             {
-                COMException comException = new COMException(ex.GetType().FullName + Message);
+                COMException comException = new COMException(ex.GetType().FullName + g_mensajeInactividad);
                 throw comException;
             }
             catch (Exception ex)
@@ -230,7 +230,7 @@ namespace AppServerClient
             }
             catch (TimeoutException ex)
             {
-                COMException comException = new COMException(ex.GetType().FullName + Message);
+                COMException comException = new COMException(ex.GetType().FullName + g_mensajeInactividad);
                 throw comException;
             }
             catch (Exception ex)
@@ -257,7 +257,7 @@ namespace AppServerClient
             }
             catch (TimeoutException ex)
             {
-                COMException comException = new COMException(ex.GetType().FullName + Message);
+                COMException comException = new COMException(ex.GetType().FullName + g_mensajeInactividad);
                 throw comException;
             }
             catch (Exception ex)
@@ -284,7 +284,7 @@ namespace AppServerClient
             }
             catch (TimeoutException ex)
             {
-                COMException comException = new COMException(ex.GetType().FullName + Message);
+                COMException comException = new COMException(ex.GetType().FullName + g_mensajeInactividad);
                 throw comException;
             }
             catch (Exception ex)
@@ -359,11 +359,11 @@ namespace AppServerClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_mensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + g_mensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -387,11 +387,11 @@ namespace AppServerClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -414,11 +414,11 @@ namespace AppServerClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -444,11 +444,11 @@ namespace AppServerClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -474,11 +474,11 @@ namespace AppServerClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -502,11 +502,11 @@ namespace AppServerClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + g_mensajeInactividad);
             }
             catch (Exception ex)
             {
