@@ -44,8 +44,7 @@ namespace AppServerClient
             g_servidor = servidor;
             g_servicio = servicio;
 
-            ServiceWrapper<IAppServerWcf> sw = new ServiceWrapper<IAppServerWcf>(servidor, servicio);
-            g_canal = sw.Channel;
+            g_canal = new ServiceWrapper<IAppServerWcf>(servidor, servicio).Channel;
         }
         #endregion
         #region Métodos para el ServidorDatosMT
@@ -315,13 +314,13 @@ namespace AppServerClient
             }
             catch (CommunicationException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
             catch (TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
@@ -463,8 +462,7 @@ namespace AppServerClient
             try
             {
                 object[] o = (object[])pDataIN;
-                int retorno = g_canal.GenerarRMT(o);
-                return retorno;
+                return g_canal.GenerarRMT(o);
 
             }
             catch (FaultException ex)
